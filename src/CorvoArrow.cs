@@ -1,0 +1,56 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+/// <summary>
+/// Arrow that flies along its local right axis and damages the first Enemy it enters.
+/// </summary>
+public class CorvoArrow : MonoBehaviour
+{
+    int arrowDamage;
+    float arrowSpeed;
+    LayerMask enemyLayers;
+    public Rigidbody2D rb2d;
+    float arrowKnockBack;
+    public Transform arrowTransform;
+    // Start is called before the first frame update
+    void Start()
+    {
+        arrowTransform = GetComponent<Transform>();
+        // Speed must be set through TakeArrowInfo before Start runs, or the arrow keeps a speed of
+        // zero.
+        rb2d.velocity = transform.right * arrowSpeed;
+    }
+    private void OnTriggerEnter2D(Collider2D enemysRanged)
+    {
+        Enemy enemyHit = enemysRanged.GetComponent<Enemy>();
+
+        // Any collider with an Enemy is hit, whatever its layer, because enemyLayers is stored but
+        // not used in this check.
+        if (enemyHit != null)
+        {
+            enemyHit.TakeDamage(arrowDamage);
+            enemyHit.TakeKnockBack(arrowKnockBack, arrowTransform);
+            Destroy(gameObject);
+        }
+        // Objects tagged Colliders, such as walls, also destroy the arrow.
+        if (enemysRanged.gameObject.CompareTag("Colliders"))
+        {
+            Destroy(gameObject);
+        }
+
+    }
+
+    public void TakeArrowInfo(float arrowVelocityTaken, LayerMask enemyLayersTaken, int arrowHurt, float arrowKnockForce)
+    {
+        arrowSpeed = arrowVelocityTaken;
+        enemyLayers = enemyLayersTaken;
+        arrowDamage = arrowHurt;
+        arrowKnockBack = arrowKnockForce;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,26 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+/// <summary>
+/// Tracks whether a melee or ranged attack animation is playing by checking the "Corvo_Attack"
+/// state name.
+/// </summary>
+public class StateMachine : MonoBehaviour
+{
+    [SerializeField] Animator animatorRanged;
+    Animator animatorMelee;
+    public bool isMelee = true;
+    public bool isRanged;
+    public bool isAttacking;
+    public bool isDashing;
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (animatorMelee.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack") || animatorRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack"))
+        {
+            // Nothing here clears the flag, so once it is set it stays true.
+            isAttacking = true;
+        }
+    }
+}
