@@ -24,9 +24,8 @@ public class CorvoArrow : MonoBehaviour
     {
         Enemy enemyHit = enemysRanged.GetComponent<Enemy>();
 
-        // Any collider with an Enemy is hit, whatever its layer, because enemyLayers is stored but
-        // not used in this check.
-        if (enemyHit != null)
+        // Only an Enemy on one of the target layers is hit.
+        if (enemyHit != null && (enemyLayers.value & 1 << enemysRanged.gameObject.layer) != 0)
         {
             enemyHit.TakeDamage(arrowDamage);
             enemyHit.TakeKnockBack(arrowKnockBack, arrowTransform);

@@ -88,7 +88,7 @@ public class PlayerCombatDynamic : MonoBehaviour
         // Looks up the attack point by a fixed child path each frame, so the hierarchy must keep
         // three nested children under the player.
         attackPoint = playerTransform.GetChild(0).GetChild(0).GetChild(0);
-        if (!isDashing || !isKnocked)
+        if (!isDashing && !isKnocked)
         {
             // Weapon switching only runs while the matching cooldown has expired, so the number
             // keys do nothing during a cooldown.
@@ -328,9 +328,9 @@ public class PlayerCombatDynamic : MonoBehaviour
     public void TakeKnockBackPLAYER(float knockForce, Transform yourEntity, float knockTime)
     {
         Debug.Log("Player Took Knock back " + knockForce + "..." + yourEntity);
-        // Direction runs from the player toward the attacker; the sign of knockForce decides
-        // whether the player is pushed away or pulled in.
-        knockBackDir = (yourEntity.position - rb2d.transform.position).normalized;
+        // Direction runs from the attacker to the player, so a positive knockForce pushes the
+        // player away.
+        knockBackDir = (rb2d.transform.position - yourEntity.position).normalized;
         Vector2 knockBackTotal = knockBackDir * knockForce;
         StartCoroutine(KnockPlayer(knockBackTotal, yourEntity, knockTime));
     }

@@ -8,7 +8,7 @@ using UnityEngine;
 public class StateMachine : MonoBehaviour
 {
     [SerializeField] Animator animatorRanged;
-    Animator animatorMelee;
+    [SerializeField] Animator animatorMelee;
     public bool isMelee = true;
     public bool isRanged;
     public bool isAttacking;
@@ -17,10 +17,7 @@ public class StateMachine : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (animatorMelee.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack") || animatorRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack"))
-        {
-            // Nothing here clears the flag, so once it is set it stays true.
-            isAttacking = true;
-        }
+        // True while either weapon plays its attack, false otherwise.
+        isAttacking = animatorMelee.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack") || animatorRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack");
     }
 }
