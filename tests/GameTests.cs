@@ -36,14 +36,12 @@ public class GameTests
     static object Field(Component component, string name) =>
         component.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(component);
 
-    // Puts the mouse over a point of the world, and lets the weapon turn to it.
-    static void AimAt(Vector3 point) => Do($"mouse {400 + point.x * 600 / 16} {300 + point.y * 600 / 16}", "press");
-
-    // Aims at the enemy and clicks each frame, as a player would, until the condition holds.
+    // Puts the mouse over the enemy, lets the weapon turn to it and clicks, each frame, as a player
+    // would, until the condition holds.
     static void ShootAt(Enemy enemy, Func<bool> condition) => WaitUntil(() =>
     {
-        AimAt(enemy.transform.position);
-        Do("press Mouse0");
+        Vector3 point = enemy.transform.position;
+        Do($"mouse {400 + point.x * 600 / 16} {300 + point.y * 600 / 16}", "press", "press Mouse0");
         return condition();
     });
 

@@ -235,7 +235,7 @@ namespace UnityEngine
         public static float fixedDeltaTime => 0.02f;
     }
 
-    public enum KeyCode { None, Space, A, D, E, M, N, Q, R, S, W, Alpha1, Alpha2, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }
+    public enum KeyCode { Space, A, D, E, M, N, Q, R, S, W, Alpha1, Alpha2, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }
 
     /// <summary>
     /// Keys are pressed and the mouse is moved by the host; a key is down in the first frame it is held.
