@@ -12,6 +12,7 @@ public class CorvoArrow : MonoBehaviour
     public Rigidbody2D rb2d;
     float arrowKnockBack;
     public Transform arrowTransform;
+    bool hasHit;
     // Start is called before the first frame update
     void Start()
     {
@@ -24,9 +25,11 @@ public class CorvoArrow : MonoBehaviour
     {
         Enemy enemyHit = enemysRanged.GetComponent<Enemy>();
 
-        // Only an Enemy on one of the target layers is hit.
-        if (enemyHit != null && (enemyLayers.value & 1 << enemysRanged.gameObject.layer) != 0)
+        // Only an Enemy on one of the target layers is hit, and only the first, since Destroy waits
+        // for the end of the frame.
+        if (enemyHit != null && !hasHit && (enemyLayers.value & 1 << enemysRanged.gameObject.layer) != 0)
         {
+            hasHit = true;
             enemyHit.TakeDamage(arrowDamage);
             enemyHit.TakeKnockBack(arrowKnockBack, arrowTransform);
             Destroy(gameObject);

@@ -44,13 +44,13 @@ public class Enemy : MonoBehaviour
     {
         animator.SetBool("IsDead", true);
 
-        // The collider is only disabled if the enemy has nearly stopped after the killing
-        // knockback.
+        // The collider is disabled at once if the enemy has nearly stopped after the killing
+        // knockback, else one frame later.
         if (rb2d.velocity.magnitude < 0.25)
         {
             GetComponent<Collider2D>().enabled = false;
         }
-        else { yield return 2; }
+        else { yield return 2; GetComponent<Collider2D>().enabled = false; }
 
         enabled = false;
 

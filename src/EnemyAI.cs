@@ -83,8 +83,8 @@ public class EnemyAI : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs once from Start, so target is only set from visibility and line of sight at that
-    /// moment.
+    /// Runs once from Start. A hidden player or a blocked line of sight only logs, and target stays
+    /// on the player, since the chase and the attacks check visibility and line of sight themselves.
     /// </summary>
     IEnumerator DetectPlayer()
     {
@@ -96,7 +96,6 @@ public class EnemyAI : MonoBehaviour
         else if (player.GetComponent<PlayerCombatDynamic>().isVisible == false || playerLOS == false)
         {
             Debug.Log("Player Null");
-            target = null;
         }
 
 

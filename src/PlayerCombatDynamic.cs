@@ -348,13 +348,13 @@ public class PlayerCombatDynamic : MonoBehaviour
     {
         animator.SetBool("IsDead", true);
 
-        // The collider is switched off only if the body is nearly still, below 0.25 units per
-        // second.
+        // The collider is switched off at once if the body is nearly still, below 0.25 units per
+        // second, else one frame later.
         if (rb2d.velocity.magnitude < 0.25)
         {
             GetComponent<Collider2D>().enabled = false;
         }
-        else { yield return 2; }
+        else { yield return 2; GetComponent<Collider2D>().enabled = false; }
 
         enabled = false;
     }

@@ -19,6 +19,7 @@ public class SmokeScreen : MonoBehaviour
     [SerializeField] GameObject player;
     private Collider2D playerCollider;
     private int i;
+    private bool hidesPlayer;
 
     void Start()
     {
@@ -37,10 +38,14 @@ public class SmokeScreen : MonoBehaviour
     {
         Collider2D[] smokeDetector = Physics2D.OverlapCircleAll(bombTransform.position, smokeRadius, LayerMask.GetMask("Player"));
         // With i left at zero this is true when no player collider is inside the circle, which
-        // makes the player visible again.
+        // makes the player visible again if this bomb hid them, so it undoes no other bomb's hiding.
         if (smokeDetector.Length < i + 1 || smokeDetector[i] == null)
         {
-            player.GetComponent<PlayerCombatDynamic>().isVisible = true;
+            if (hidesPlayer)
+            {
+                player.GetComponent<PlayerCombatDynamic>().isVisible = true;
+                hidesPlayer = false;
+            }
             yield return new WaitForSeconds(1f);
         }
         // Exactly one player collider inside the radius hides the player; enemies read isVisible
@@ -48,6 +53,7 @@ public class SmokeScreen : MonoBehaviour
         if (smokeDetector.Length == 1)
         {
             player.GetComponent<PlayerCombatDynamic>().isVisible = false;
+            hidesPlayer = true;
             yield return new WaitForSeconds(1f);
         }
         else
@@ -57,10 +63,13 @@ public class SmokeScreen : MonoBehaviour
     }
     private IEnumerator WaitAndDestroy()
     {
-        // Visibility is restored before the bomb is destroyed, so leaving the smoke at the end of
-        // the fuse never strands the player hidden.
+        // Visibility is restored before the bomb is destroyed if this bomb hides the player, so
+        // the end of the fuse never strands the player hidden nor shows them in another bomb.
         yield return new WaitForSeconds(fuse);
-        player.GetComponent<PlayerCombatDynamic>().isVisible = true;
+        if (hidesPlayer)
+        {
+            player.GetComponent<PlayerCombatDynamic>().isVisible = true;
+        }
         Destroy(gameObject);
     }
     void OnDrawGizmosSelected()

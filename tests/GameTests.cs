@@ -184,6 +184,14 @@ public class GameTests
         Assert.True(player.isVisible);
         Do("press S 0.5", "wait 0.1");
         Assert.False(player.isVisible);
+        // Standing only in a second bomb, the player stays hidden when the first one goes.
+        Do("wait 9", "press W 0.5", "press R", "wait 0.1");
+        Assert.Equal(2, Object.FindObjectsOfType<SmokeScreen>().Length);
+        WaitUntil(() =>
+        {
+            Assert.False(player.isVisible);
+            return Object.FindObjectsOfType<SmokeScreen>().Length == 1;
+        });
         Do("wait 20");
         Assert.Empty(Object.FindObjectsOfType<SmokeScreen>());
         Assert.True(player.isVisible);
@@ -229,10 +237,15 @@ public class GameTests
         EnemyAI ai = enemyA.GetComponent<EnemyAI>();
         Do("press R", "wait 0.1");
         object path = Field(ai, "path");
+        // An enemy that starts while the player hides chases the player again once it shows.
+        EnemyAI late = Object.Instantiate(enemyA.gameObject, new Vector3(-7, 3, 0), enemyA.transform.rotation).GetComponent<EnemyAI>();
         Do("wait 2");
         Assert.Same(path, Field(ai, "path"));
+        object latePath = Field(late, "path");
         Do("press W 0.5", "wait 0.6");
         Assert.NotSame(path, Field(ai, "path"));
+        Assert.NotSame(latePath, Field(late, "path"));
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
