@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using System.Runtime.CompilerServices;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Enemy health and knockback, hit by player melee swings and by arrows.

@@ -1,13 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using NUnit.Framework;
-using Unity.VisualScripting;
 using UnityEngine;
-using UnityEngine.UIElements;
-using UnityEngine.Rendering;
-using System;
 using Pathfinding;
-using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Follows an A* path to the player and, when the player is visible and in sight, makes a long or

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.XR;
 
 /// <summary>
 /// Turns this object to face the player each frame, unless an attack has locked it.

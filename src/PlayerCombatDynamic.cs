@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.Serialization.Formatters;
-using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Player controller covering movement, dashing, weapon switching, target-layer cycling, smoke

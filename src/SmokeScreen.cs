@@ -1,11 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Timers;
 using UnityEngine;
-using UnityEngine.UIElements;
-using UnityEngine.XR;
-using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Smoke bomb placed at the player's position; hides the player while they stand inside its radius

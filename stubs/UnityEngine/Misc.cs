@@ -86,9 +86,3 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) => Console.WriteLine($"DrawWireSphere {center} {radius} {color}");
     }
 }
-
-// Namespaces that src/ only imports.
-namespace UnityEngine.XR { }
-namespace UnityEngine.UIElements { }
-namespace UnityEngine.Rendering { }
-namespace Unity.VisualScripting { }
