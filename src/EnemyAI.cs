@@ -10,7 +10,7 @@ using Pathfinding;
 public class EnemyAI : MonoBehaviour
 {
     bool canAttack = true;
-    [HeaderAttribute("State Bools")]
+    [Header("State Bools")]
     
     bool isAttacking;
     bool reachedEndOfPath = false;
@@ -20,7 +20,7 @@ public class EnemyAI : MonoBehaviour
     bool isMoving;
     [SerializeField] bool debugButton;
 
-    [HeaderAttribute("Pathfinding Variables")]
+    [Header("Pathfinding Variables")]
     public Transform target;
     Path path;
     int currentWaypoint = 0;
@@ -32,7 +32,7 @@ public class EnemyAI : MonoBehaviour
     public float nextWaypointDistance = 3f;
     public Transform enemyGFX;
     GameObject player;
-    [HeaderAttribute("Attack Long Variables")]
+    [Header("Attack Long Variables")]
     public float attackForce;
     public float attackRange;
     [SerializeField] float hitboxSize = 0.2f;
@@ -44,7 +44,7 @@ public class EnemyAI : MonoBehaviour
     Vector2 attackDir;
     [SerializeField] LayerMask E_playerLayers;
     Transform entity;
-    [HeaderAttribute("Attack Short Variables")]
+    [Header("Attack Short Variables")]
     [SerializeField] int E_attackDamage = 2;
     [SerializeField] float E_force = 10f;
     [SerializeField] float attackForceClose;
