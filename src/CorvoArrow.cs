@@ -20,13 +20,13 @@ public class CorvoArrow : MonoBehaviour
         // zero.
         rb2d.velocity = transform.right * arrowSpeed;
     }
-    private void OnTriggerEnter2D(Collider2D enemysRanged)
+    private void OnTriggerEnter2D(Collider2D other)
     {
-        Enemy enemyHit = enemysRanged.GetComponent<Enemy>();
+        Enemy enemyHit = other.GetComponent<Enemy>();
 
         // Only an Enemy on one of the target layers is hit, and only the first, since Destroy waits
         // for the end of the frame.
-        if (enemyHit != null && !hasHit && (enemyLayers.value & 1 << enemysRanged.gameObject.layer) != 0)
+        if (enemyHit != null && !hasHit && (enemyLayers.value & 1 << other.gameObject.layer) != 0)
         {
             hasHit = true;
             enemyHit.TakeDamage(arrowDamage);
@@ -34,7 +34,7 @@ public class CorvoArrow : MonoBehaviour
             Destroy(gameObject);
         }
         // Objects tagged Colliders, such as walls, also destroy the arrow.
-        if (enemysRanged.gameObject.CompareTag("Colliders"))
+        if (other.gameObject.CompareTag("Colliders"))
         {
             Destroy(gameObject);
         }
