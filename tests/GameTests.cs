@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs of the game, played in the example's level through the frame loop, as a player presses
+/// The features of the game, played in the example's level through the frame loop, as a player presses
 /// keys.
 /// </summary>
 public class GameTests
